@@ -29,6 +29,8 @@ public sealed class JsonSettingsStore
         _filePath = Path.Combine(dir, "settings.json");
     }
 
+    public string FilePath => _filePath;
+
     public AppSettings Load()
     {
         try

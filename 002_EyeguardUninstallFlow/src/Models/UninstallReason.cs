@@ -1,0 +1,10 @@
+namespace EyeguardUninstallFlow.Models
+{
+    /// <summary>
+    /// Why the uninstall window was opened.
+    /// </summary>
+    public enum UninstallReason
+    {
+        UserRequested
+    }
+}
