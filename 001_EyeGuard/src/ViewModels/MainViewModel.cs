@@ -52,11 +52,9 @@ public partial class MainViewModel : ObservableObject
         ColorTemperatureWarmth = s.ColorTemperatureWarmth;
         ScheduleEnabled = s.ScheduleEnabled;
         var start = FormatTime(s.ScheduleNightStart);
-        // 22:00 and 07:00 are the fallbacks saved when the text won't parse; on load they are
-        // shown as the UI defaults 18:00 and 00:00 instead.
-        ScheduleNightStartText = start == "22:00" ? "18:00" : start;
+        ScheduleNightStartText = start;
         var end = FormatTime(s.ScheduleNightEnd);
-        ScheduleNightEndText = end == "07:00" ? "00:00" : end;
+        ScheduleNightEndText = end;
         ScheduleNightBlueLight = s.ScheduleNightBlueLight;
         ScheduleNightBrightness = s.ScheduleNightBrightness;
         ScheduleNightWarmth = s.ScheduleNightWarmth;
@@ -77,9 +75,10 @@ public partial class MainViewModel : ObservableObject
     private static string FormatTime(TimeSpan t)
     {
         // Anchoring to midnight lets the span use DateTime's HH:mm format; a span of a day or more
-        // wraps, e.g. 25:30 shows as 01:30.
+        // wraps, e.g. 25:30 shows as 01:30. The invariant culture keeps the colon that TryParseTime
+        // splits on.
         var dt = DateTime.Today.Add(t);
-        return dt.ToString("HH:mm", CultureInfo.CurrentCulture);
+        return dt.ToString("HH:mm", CultureInfo.InvariantCulture);
     }
 
     private void OnScheduleTick()
