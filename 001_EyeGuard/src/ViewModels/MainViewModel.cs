@@ -51,10 +51,8 @@ public partial class MainViewModel : ObservableObject
         BrightnessDimmer = s.BrightnessDimmer;
         ColorTemperatureWarmth = s.ColorTemperatureWarmth;
         ScheduleEnabled = s.ScheduleEnabled;
-        var start = FormatTime(s.ScheduleNightStart);
-        ScheduleNightStartText = start;
-        var end = FormatTime(s.ScheduleNightEnd);
-        ScheduleNightEndText = end;
+        ScheduleNightStartText = FormatTime(s.ScheduleNightStart);
+        ScheduleNightEndText = FormatTime(s.ScheduleNightEnd);
         ScheduleNightBlueLight = s.ScheduleNightBlueLight;
         ScheduleNightBrightness = s.ScheduleNightBrightness;
         ScheduleNightWarmth = s.ScheduleNightWarmth;
