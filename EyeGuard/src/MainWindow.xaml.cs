@@ -12,8 +12,8 @@ namespace EyeGuard {
         public MainWindow()
         {
             this.InitializeComponent();
-            this.Loaded += new System.Windows.RoutedEventHandler(this.OnLoaded);
-            Closing += new System.ComponentModel.CancelEventHandler(OnClosing);
+            Loaded += OnLoaded;
+            Closing += OnClosing;
         }
 
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e)

@@ -35,8 +35,7 @@ namespace EyeguardUninstallFlow
         {
             try
             {
-                var canEnable = CanEnableDelete();
-                DeleteButton.IsEnabled = canEnable;
+                DeleteButton.IsEnabled = CanEnableDelete();
             }
             catch (Exception)
             {
@@ -47,8 +46,7 @@ namespace EyeguardUninstallFlow
         private bool CanEnableDelete()
         {
             // require YES and NO checkboxes to be checked
-            var required = YesCheckbox.IsChecked == true && NoCheckbox.IsChecked == true;
-            return required;
+            return YesCheckbox.IsChecked == true && NoCheckbox.IsChecked == true;
         }
 
         private void ContinueButton_Click(object sender, RoutedEventArgs e)
@@ -67,8 +65,7 @@ namespace EyeguardUninstallFlow
             try
             {
                 // Call the uninstall engine (async)
-                var result = EyeguardUninstallFlow.Services.UninstallEngine.RunUninstallAsync(progress);
-                await result;
+                await EyeguardUninstallFlow.Services.UninstallEngine.RunUninstallAsync(progress);
             }
             catch (Exception ex)
             {
