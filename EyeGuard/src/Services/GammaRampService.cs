@@ -108,9 +108,9 @@ public sealed class GammaRampService : IDisposable
             vb = Clamp01(vb);
 
             // The cast truncates; a clamped 1.0 maps to the ushort maximum 65535.
-            r[i] = (ushort)(vr * 65535.0);
-            g[i] = (ushort)(vg * 65535.0);
-            b[i] = (ushort)(vb * 65535.0);
+            r[i] = (ushort)(vr * ushort.MaxValue);
+            g[i] = (ushort)(vg * ushort.MaxValue);
+            b[i] = (ushort)(vb * ushort.MaxValue);
         }
 
         return new RAMP { Red = r, Green = g, Blue = b };
